@@ -64,8 +64,8 @@ namespace RemoteCS
             while (_continue)
             {
                 truePortName = "";
-                getTruePortName();
                 lastAction = -1;
+                getTruePortName();
                 // SerialThread loops until _continue is cleared, detecting a port and running a
                 // reader on it each time round.
                 if (_continue && !truePortName.Equals("")) //in case continue was reset while we were getting the port, don't open it
@@ -632,6 +632,8 @@ namespace RemoteCS
             catch (Exception e)
             {
             }
+            // Mono's Close does nothing on a disabled form, and InitializeComponent disables it.
+            Enabled = true;
             Close();
 
             serialThread.Join();
