@@ -95,8 +95,8 @@ namespace RemoteCS
             autoOption.Checked = true;
 
             // Unlike the 57600 reader, which gives up after 3 tries, this retries every 100 ms for
-            // as long as the port won't open.
-            while (!_serialPort.IsOpen)
+            // as long as the port won't open, until _continue is cleared.
+            while (!_serialPort.IsOpen && _continue)
             {
                 try
                 {
@@ -151,6 +151,7 @@ namespace RemoteCS
                     // Waits before returning so the outer loop doesn't start detection again at
                     // once while the device is still going away.
                     Thread.Sleep(1500);
+                    closePort(_serialPort);
                     return;
                 }
                 // 0xFF is the "nothing read" value, so a real 0xFF byte from the remote is never

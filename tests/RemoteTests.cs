@@ -8,9 +8,9 @@ using Xunit;
 namespace RemoteCS.Tests
 {
     /// <summary>
-    /// Runs the built program as the README starts it (under Xvfb with the stand-ins), with a pty
-    /// pair from socat at /dev/ttyUSB0 as the remote, and reads what it prints. The tests of one
-    /// class run one at a time, since each program probes every port.
+    /// Runs the built program as the README starts it (under Xvfb with the stand-ins, and trayer as
+    /// the tray), with a pty pair from socat at /dev/ttyUSB0 as the remote, and reads what it
+    /// prints. The tests of one class run one at a time, since each program probes every port.
     /// </summary>
     public class RemoteTests : IDisposable
     {
@@ -24,7 +24,9 @@ namespace RemoteCS.Tests
         public RemoteTests()
         {
             PlugIn();
-            program = Start("setsid", "xvfb-run -a " + Path.Combine(Root, "stubs/run.sh"));
+            // trayer starts first, since the program puts its icon only in a tray that is there.
+            program = Start("setsid", "xvfb-run -a sh -c \"echo display $DISPLAY $XAUTHORITY; trayer --edge top --align left & sleep 1; exec "
+                + Path.Combine(Root, "stubs/run.sh") + "\"");
             program.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
             program.BeginOutputReadLine();
             program.BeginErrorReadLine();
@@ -79,6 +81,18 @@ namespace RemoteCS.Tests
                 throw new Exception("No line with \"" + text + "\" after line " + from + ":\n" + string.Join("\n", output));
         }
 
+        /// <summary>Right-clicks the tray icon, at the top left, and picks the menu's last item, Exit.</summary>
+        private void ClickExit()
+        {
+            var info = new ProcessStartInfo("xdotool", "mousemove 12 12 click 3 sleep 1 key Up Return") { UseShellExecute = false };
+            string[] display;
+            lock (output)
+                display = output[WaitFor("display ")].Split(' ');
+            info.EnvironmentVariables["DISPLAY"] = display[1];
+            info.EnvironmentVariables["XAUTHORITY"] = display[2];
+            Process.Start(info).WaitForExit();
+        }
+
         /// <summary>Waits until detection lists the remote's port, then until its probe has opened it.</summary>
         private int WaitForDetection(int from = 0)
         {
@@ -113,13 +127,32 @@ namespace RemoteCS.Tests
         }
 
         [Fact]
-        public void ZeroSecondByteSwitchesToTheCommandoReader()
+        public void ZeroSecondByteSwitchesToTheCommandoReaderUntilUnplugged()
         {
             WaitForDetection();
             Send(0x23, 0x00);
             int opened = WaitFor("Opened " + Port + " as a commando remote.");
             Send(0x21);
-            WaitFor("scan=0x4b down", opened);
+            int down = WaitFor("scan=0x4b down", opened);
+            Unplug();
+            int up = WaitFor("scan=0x4b up", WaitFor(Port + " removed.", down));
+            // Past the reader's 1.5 s pause, so that detection runs once without the remote.
+            Thread.Sleep(2500);
+            PlugIn();
+            WaitFor("Got RS232 device at", up);
+        }
+
+        [Fact]
+        public void ExitEndsTheProgramWhileTheCommandoReaderCannotOpenItsPort()
+        {
+            WaitForDetection();
+            Send(0x23, 0x00);
+            WaitFor("Found a Commando Pro remote at " + Port + ".");
+            Unplug();
+            WaitFor("Tried to open " + Port + ", but it was denied.");
+            ClickExit();
+            WaitFor("Exiting...");
+            Assert.True(program.WaitForExit(10000), "still running after Exit");
         }
 
         [Fact]
