@@ -386,6 +386,7 @@ namespace RemoteCS
                 // probe stops reading once any port has been chosen.
                 while (truePortName.Equals("") && _continue)
                 {
+                    port_giveup = false;
                     List<EventWaitHandle> events = new List<EventWaitHandle>();
 
                     foreach (String portName in SerialPort.GetPortNames())
@@ -405,6 +406,7 @@ namespace RemoteCS
                     // WaitAll takes at most 64 handles, so this holds only while there are no more
                     // than 64 ports.
                     WaitHandle.WaitAll(events.ToArray()); //Don't continue until all ports are finished reading
+                    events.ForEach(ev => ev.Close());
                 }
             }
             Thread.Sleep(200); //anything weird that happens in the loop above shouldn't effect the port chosen
@@ -492,8 +494,8 @@ namespace RemoteCS
                 }
 
                 // port_giveup is static and shared by every probe thread, so one port passing 8
-                // failures ends the loop in all probes on their next pass. With 1500 ms timeouts,
-                // 9 failed reads take about 13.5 s.
+                // failures ends the loop in all probes on their next pass; getTruePortName clears it
+                // before each round of probes. With 1500 ms timeouts, 9 failed reads take about 13.5 s.
                 if (tooManyTries > 8)
                 {
                     port_giveup = true;
