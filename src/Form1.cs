@@ -312,12 +312,12 @@ namespace RemoteCS
         /// Called from the UI, serial and probe threads. Any failure, including a null or closed
         /// log, is swallowed.
         /// </summary>
-        private void logtext(string bikini)
+        private void logtext(string message)
         {
             try
             {
-                Console.WriteLine(">>>>>>>>>>>>> " + bikini);
-                log.WriteLine(bikini);
+                Console.WriteLine(">>>>>>>>>>>>> " + message);
+                log.WriteLine(message);
                 log.Flush();
             }
             catch (Exception e) 
