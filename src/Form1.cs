@@ -552,19 +552,19 @@ namespace RemoteCS
             //Start the log file
             try
             {
-                string dow = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Northwind Devices";
+                string logPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Northwind Devices";
                 try
                 {
-                    if (!Directory.Exists(dow))
+                    if (!Directory.Exists(logPath))
                     {
-                        Directory.CreateDirectory(dow);
+                        Directory.CreateDirectory(logPath);
                     }
 
 
-                    dow = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Northwind Devices\\DravizoRemoteLog.txt";
+                    logPath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Northwind Devices\\DravizoRemoteLog.txt";
                     // StreamWriter overwrites the file, so each launch starts a fresh log. If
                     // creating it fails, log stays null and logtext drops every message.
-                    log = new StreamWriter(dow);
+                    log = new StreamWriter(logPath);
                 }
                 catch (Exception e)
                 {
