@@ -602,8 +602,7 @@ namespace RemoteCS
 
         private static Handshake SetPortHandshake(Handshake defaultPortHandshake)
         {
-            string ret = defaultPortHandshake.ToString();
-            return (Handshake)Enum.Parse(typeof(Handshake), ret, true);
+            return (Handshake)Enum.Parse(typeof(Handshake), defaultPortHandshake.ToString(), true);
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
